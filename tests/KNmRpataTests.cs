@@ -190,6 +190,11 @@ namespace KNmRpataBD.Tests
             object parametros = null;
             Assert.Equal("Sesión sin ingreso", Assert.Throws<COMException>(() => rpata.BuscarFechaServidor()).Message);
             Assert.Equal("Sesión sin ingreso", Assert.Throws<COMException>(() => rpata.AS_GetProviderNames()).Message);
+            Assert.Equal("Sesión sin ingreso", Assert.Throws<COMException>(() => Aplicar("FALLA", "")).Message);
+            object salida;
+            string error;
+            Assert.Equal("Sesión sin ingreso",
+                Assert.Throws<COMException>(() => rpata.EjecutarSQL(new object[] { "" }, out salida, out error)).Message);
             Ingresar();
             int recs;
             Assert.Equal("Proveedor NOEXISTE no existe", Assert.Throws<COMException>(() => Leer("NOEXISTE", -1, out recs)).Message);
