@@ -55,8 +55,9 @@ namespace KNmRpataBD.Tests
             return res;
         }
 
-        private object Leer(string proveedor, int count, out int recs, object parametros = null)
+        private object Leer(string proveedor, int count, out int recs)
         {
+            object parametros = null;
             return rpata.AS_GetRecords(proveedor, count, out recs, 0, null, ref parametros, ref owner);
         }
 
