@@ -60,8 +60,10 @@ namespace KNmRpataBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new wrapper is made on every call. The previous channel is not closed here; only
-            // Dispose closes the channel that is current at that time.
+            // A new wrapper is made on every call. The previous channel, often a lost one that
+            // cannot be closed normally, is aborted first so its connection and session are released.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             KactusDiscovery.ServiceWrapper<IKNmRpataWCF> wrapper = new KactusDiscovery.ServiceWrapper<IKNmRpataWCF>(valueA, valueB);
             com = wrapper.Channel;
         }
