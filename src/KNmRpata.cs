@@ -93,7 +93,7 @@ namespace KNmRpataBD
                 // Service faults pass through with the server message only, without the type name.
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 // FaultException is a CommunicationException, so it must stay in the earlier
                 // catch; otherwise service faults would trigger a reconnect.
@@ -101,7 +101,7 @@ namespace KNmRpataBD
                 var res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return res == null ? DBNull.Value : res;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 var res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -149,7 +149,7 @@ namespace KNmRpataBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 var res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref d, ref OwnerData);
@@ -157,7 +157,7 @@ namespace KNmRpataBD
                 return res;
 
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 var res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref d, ref OwnerData);
@@ -194,7 +194,7 @@ namespace KNmRpataBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 // Only a lost connection is retried here. A timeout fails at once with the
                 // re-login message.
@@ -221,7 +221,7 @@ namespace KNmRpataBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -246,7 +246,7 @@ namespace KNmRpataBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -271,7 +271,7 @@ namespace KNmRpataBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -546,7 +546,7 @@ namespace KNmRpataBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 datIN = (object[])pDataIN;
@@ -554,7 +554,7 @@ namespace KNmRpataBD
                 pDataOUT = datOUT;
                 return res;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 datIN = (object[])pDataIN;
