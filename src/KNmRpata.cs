@@ -128,20 +128,18 @@ namespace KNmRpataBD
             if (Params is DBNull)
                 Params = "";
 
-            object[] d;
-            // The DBNull check is always true at this point, because DBNull was already replaced
-            // above.
-            if (Params is object[] && !(Params is DBNull))
-                d = (object[])Params;
+            object[] datParams;
+            if (Params is object[])
+                datParams = (object[])Params;
             else
             {
-                d = new object[] { Params };
+                datParams = new object[] { Params };
             }
             try
             {
-                var res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref d, ref OwnerData);
+                var res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref datParams, ref OwnerData);
                 // Params is always cleared to an empty string for the caller. Any values the
-                // service returns in d are not copied back.
+                // service returns in datParams are not copied back.
                 Params = "";
                 return res;
             }
@@ -152,7 +150,7 @@ namespace KNmRpataBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref d, ref OwnerData);
+                var res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref datParams, ref OwnerData);
                 Params = "";
                 return res;
 
@@ -160,7 +158,7 @@ namespace KNmRpataBD
             catch (TimeoutException)
             {
                 InicializaServer();
-                var res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref d, ref OwnerData);
+                var res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref datParams, ref OwnerData);
                 Params = "";
                 return res;
             }
