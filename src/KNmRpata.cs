@@ -28,7 +28,7 @@ namespace KNmRpataBD
         /// </summary>
         private object g_data_in = null;
         private object g_data_out = null;
-        private string g_Txterror = null;
+        private string g_txtError = null;
         /// <summary>
         /// Connection arguments from the last Set_Appserver call, kept so InicializaServer can
         /// rebuild the channel with the same values.
@@ -52,8 +52,8 @@ namespace KNmRpataBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror)==1)
-                throw new COMException(g_Txterror);
+            if (ProgramLogin(g_data_in, out g_data_out, out g_txtError)==1)
+                throw new COMException(g_txtError);
         }
 
         public void Set_Appserver(string valueA, string valueB)
@@ -448,10 +448,10 @@ namespace KNmRpataBD
         {
             try
             {
-                object[] dat = (object[])pArrPrograma;
-                object[] dOut;
-                com.BuscarPathProgramaArreglo(dat, pStParams, pStTipUsua, pStCodUsua, out dOut);
-                pDataOUT = dOut;
+                object[] datPrograma = (object[])pArrPrograma;
+                object[] datOUT;
+                com.BuscarPathProgramaArreglo(datPrograma, pStParams, pStTipUsua, pStCodUsua, out datOUT);
+                pDataOUT = datOUT;
             }
             catch (FaultException ex)
             {
@@ -477,8 +477,7 @@ namespace KNmRpataBD
             try
             {
                 object[] datIN = (object[])pDataIN;
-                var res = com.GenerarRMT(datIN);
-                return res;
+                return com.GenerarRMT(datIN);
             }
             catch (FaultException ex)
             {
